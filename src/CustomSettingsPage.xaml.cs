@@ -1,0 +1,16 @@
+using Microsoft.AppCenter.Analytics;
+using UXDivers.Grial;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Expand
+{
+    public partial class CustomSettingsPage : ContentPage
+    {
+        public CustomSettingsPage()
+        {
+            // Loads the XAML layout; named elements stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}
