@@ -180,7 +180,7 @@ namespace Expand
                 {
                     using (WebClient client = new WebClient())
                     {
-                        config = client.DownloadString("https://cdn.example/api/config.json");
+                        config = client.DownloadString(Settings.ConfigUrl);
                         // Only a body starting with "{" is stored. Otherwise ExpandConfig stays
                         // null and the endpoint URLs below are left unchanged.
                         if (config.StartsWith("{"))

@@ -1,5 +1,6 @@
 using Microsoft.AppCenter.Analytics;
 using UXDivers.Grial;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,6 +11,7 @@ namespace Expand
         public CustomSettingsPage()
         {
             // Loads the XAML layout; named elements stay null until this runs.
+            // Builds the page from its XAML, including styles and translated title.
             InitializeComponent();
         }
     }

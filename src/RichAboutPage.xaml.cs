@@ -1,10 +1,21 @@
+using Expand.ViewModels;
 using FFImageLoading.Forms;
+using UXDivers.Grial;
 using Xamarin.Forms;
 
 namespace Expand
 {
     public partial class RichAboutPage : ContentPage
     {
+        private ScrollViewScrollBehavior scroll;
+        private IndicatorView indicator;
+
+        public RichAboutPage()
+        {
+            InitializeComponent();
+            BindingContext = new RichAboutViewModel();
+        }
+
         private View CreateTestimonialView()
         {
             var layout = new StackLayout
@@ -83,6 +94,19 @@ namespace Expand
             return Application.Current != null
                 && Application.Current.Resources != null
                 && Application.Current.Resources.TryGetValue(key, out value);
+        }
+
+        // The testimonial template's loader: InitializeComponent hands it the page and the
+        // carousel calls LoadDataTemplate once per item.
+        private sealed class bh
+        {
+            public object[] parentValues;
+            public RichAboutPage root;
+
+            public object LoadDataTemplate()
+            {
+                return root.CreateTestimonialView();
+            }
         }
     }
 }

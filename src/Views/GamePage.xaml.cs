@@ -145,13 +145,13 @@ namespace Expand.Views
                         // Clearing the container removes the video view, the answer entry and the
                         // GO button, so no answer can be typed after time is up.
                         VidContainer.Children.Clear();
-						// This guard and the reset below make sure AdMessagePage is pushed only
+						// This guard and the reset below make sure AdPage is pushed only
 						// once, even if another tick reaches this branch.
 						if (timerRunning == false)
 							return false;
 
 						timerRunning = false;
-						Device.BeginInvokeOnMainThread(async () => await Navigation.PushModalAsync(new AdMessagePage()));
+						Device.BeginInvokeOnMainThread(async () => await Navigation.PushModalAsync(new AdPage()));
 						return false;
 					}
 

@@ -1,0 +1,12 @@
+#!/usr/bin/env bash
+# Starts the server stand-in on 127.0.0.1, then the app under the stand-in host (type `show`, `tap`, `type`, `back`, `quit`).
+set -euo pipefail
+cd "$(dirname "$0")"
+url="${SERVER_URL:-http://127.0.0.1:5080}"
+dotnet build stubs/Server/Server.csproj -v q -nologo
+dotnet build stubs/Host/Host.csproj -v q -nologo
+dotnet stubs/Server/bin/Debug/net10.0/Server.dll --urls "$url" "$@" &
+server=$!
+trap 'kill $server' EXIT
+sleep 2
+dotnet stubs/Host/bin/Debug/net10.0/Host.dll --server "$url"
