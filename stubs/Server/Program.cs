@@ -222,7 +222,7 @@ public static class ServerApp
             {
                 var e = events.Where(x => x.Started).OrderBy(x => x.StartTime).LastOrDefault();
                 if (e == null)
-                    return Results.NotFound();
+                    return Results.Ok(new { eventId = (string)null, scores = Array.Empty<object>() });
                 var scores = Scores(e);
                 var ad = answers.FirstOrDefault(a => a.Kind == "ad" && a.Ev == e && a.User == U(c));
                 return Results.Ok(new

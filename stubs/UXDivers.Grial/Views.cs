@@ -110,8 +110,9 @@ namespace UXDivers.Grial
 
     public class TabItem : ContentView
     {
+        // A tab sits in the TabControl's page grid, inside its root grid.
         public static readonly BindableProperty TextProperty =
-            BindableProperty.Create(nameof(Text), typeof(string), typeof(TabItem), null, propertyChanged: (b, o, n) => (((TabItem)b).Parent?.Parent as TabControl)?.Refresh());
+            BindableProperty.Create(nameof(Text), typeof(string), typeof(TabItem), null, propertyChanged: (b, o, n) => (((TabItem)b).Parent?.Parent?.Parent as TabControl)?.Refresh());
 
         public string Text
         {
@@ -125,23 +126,15 @@ namespace UXDivers.Grial
     public class TabControl : ContentView
     {
         public static readonly BindableProperty SelectedIndexProperty =
-            BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(TabControl), 0, BindingMode.TwoWay, propertyChanged: Changed);
-        public static readonly BindableProperty TabStripBackgroundColorProperty =
-            BindableProperty.Create(nameof(TabStripBackgroundColor), typeof(Color), typeof(TabControl), Color.Default, propertyChanged: Changed);
-        public static readonly BindableProperty TabStripHeightProperty =
-            BindableProperty.Create(nameof(TabStripHeight), typeof(double), typeof(TabControl), 48d, propertyChanged: Changed);
-        public static readonly BindableProperty TabTextColorProperty =
-            BindableProperty.Create(nameof(TabTextColor), typeof(Color), typeof(TabControl), Color.Gray, propertyChanged: Changed);
-        public static readonly BindableProperty SelectedTabTextColorProperty =
-            BindableProperty.Create(nameof(SelectedTabTextColor), typeof(Color), typeof(TabControl), Color.Black, propertyChanged: Changed);
-        public static readonly BindableProperty SelectedTabIndicatorColorProperty =
-            BindableProperty.Create(nameof(SelectedTabIndicatorColor), typeof(Color), typeof(TabControl), Color.Accent, propertyChanged: Changed);
-        public static readonly BindableProperty SelectedTabIndicatorHeightProperty =
-            BindableProperty.Create(nameof(SelectedTabIndicatorHeight), typeof(double), typeof(TabControl), 2d, propertyChanged: Changed);
-        public static readonly BindableProperty TabFontSizeProperty =
-            BindableProperty.Create(nameof(TabFontSize), typeof(double), typeof(TabControl), 14d, propertyChanged: Changed);
-        public static readonly BindableProperty TabFontFamilyProperty =
-            BindableProperty.Create(nameof(TabFontFamily), typeof(string), typeof(TabControl), null, propertyChanged: Changed);
+            BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(TabControl), 0, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((TabControl)b).Refresh());
+        public static readonly BindableProperty TabStripBackgroundColorProperty = P(nameof(TabStripBackgroundColor), typeof(Color), Color.Default);
+        public static readonly BindableProperty TabStripHeightProperty = P(nameof(TabStripHeight), typeof(double), 48d);
+        public static readonly BindableProperty TabTextColorProperty = P(nameof(TabTextColor), typeof(Color), Color.Gray);
+        public static readonly BindableProperty SelectedTabTextColorProperty = P(nameof(SelectedTabTextColor), typeof(Color), Color.Black);
+        public static readonly BindableProperty SelectedTabIndicatorColorProperty = P(nameof(SelectedTabIndicatorColor), typeof(Color), Color.Accent);
+        public static readonly BindableProperty SelectedTabIndicatorHeightProperty = P(nameof(SelectedTabIndicatorHeight), typeof(double), 2d);
+        public static readonly BindableProperty TabFontSizeProperty = P(nameof(TabFontSize), typeof(double), 14d);
+        public static readonly BindableProperty TabFontFamilyProperty = P(nameof(TabFontFamily), typeof(string), null);
         readonly Grid strip = new Grid { ColumnSpacing = 0, RowSpacing = 0 };
         readonly Grid pages = new Grid();
 
@@ -211,7 +204,8 @@ namespace UXDivers.Grial
             set => SetValue(TabFontFamilyProperty, value);
         }
 
-        static void Changed(BindableObject bindable, object oldValue, object newValue) => ((TabControl)bindable).Refresh();
+        static BindableProperty P(string name, System.Type type, object value) =>
+            BindableProperty.Create(name, type, typeof(TabControl), value, propertyChanged: (b, o, n) => ((TabControl)b).Refresh());
 
         internal void Refresh()
         {
