@@ -43,6 +43,23 @@ namespace Host
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlowDirection(FlowDirection.LeftToRight);
+            var seen = new HashSet<string>();
+            void Load(System.Reflection.Assembly a)
+            {
+                foreach (var name in a.GetReferencedAssemblies().Where(n => !n.Name.StartsWith("System") && seen.Add(n.Name)))
+                {
+                    try
+                    {
+                        Load(System.Reflection.Assembly.Load(name));
+                    }
+                    catch (IOException)
+                    {
+                    }
+                }
+            }
+            Load(typeof(AppHost).Assembly);
+            Load(typeof(Xamarin.Forms.Xaml.Extensions).Assembly);
+            Registrar.RegisterAll(new Type[0]);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
             DependencyService.Register<Expand.Services.ICrossAutofillManager, Autofill>();
             MessagingCenter.Subscribe<Page, AlertArguments>(Main, Page.AlertSignalName,
@@ -202,7 +219,11 @@ namespace Host
             if (view != null && !view.IsEnabled)
                 Log($"[tap] '{key}' is disabled");
             else if (view is Button b)
+            {
                 b.SendClicked();
+                foreach (var tap in b.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    tap.SendTapped(b);
+            }
             else if (view is ImageButton ib)
                 ib.SendClicked();
             else if (view != null)

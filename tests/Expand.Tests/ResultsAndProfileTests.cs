@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Expand.Helpers;
+using Expand.Views;
+using Host;
+using Newtonsoft.Json.Linq;
+using Syncfusion.SfPullToRefresh.XForms;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+using static Expand.Tests.TestApp;
+
+namespace Expand.Tests
+{
+    public class ResultsAndProfileTests
+    {
+        // Two players answer a started event through the server: the first right, the second wrong.
+        static Task<(string server, Player winner, Player loser)> played;
+
+        static Task<(string server, Player winner, Player loser)> PlayedEvent() => played ??= Play();
+
+        static async Task<(string server, Player winner, Player loser)> Play()
+        {
+            var server = Server("--register-in", "0", "--start-in", "502");
+            var winner = await Register(server);
+            var loser = await Register(server);
+            var id = (string)(await Call(server, HttpMethod.Post, "/api/events/next/register", winner))["data"]["id"];
+            await Call(server, HttpMethod.Post, "/api/events/next/register", loser);
+            await Call(server, HttpMethod.Post, "/api/events/next/start");
+            foreach (var (player, brand, option) in new[] { (winner, "Coca-Cola", "2"), (loser, "Pepsi", "3") })
+            {
+                await Call(server, HttpMethod.Post, "/api/answers/game", player, new JObject { ["answer"] = brand, ["answerDuration"] = 5230, ["eventId"] = id, ["userId"] = player.UserId });
+                await Call(server, HttpMethod.Post, "/api/answers/ad", player, new JObject { ["answer"] = option, ["answerDuration"] = 1500, ["eventId"] = id, ["userId"] = player.UserId });
+            }
+            return (server, winner, loser);
+        }
+
+        static async Task ShowResults(string server, Player player)
+        {
+            NewInstall(server);
+            await Settings.AccessTokenSet(player.Token);
+            Settings.AccessTokenExpiration = DateTime.UtcNow.AddHours(24);
+            Settings.UserId = player.UserId;
+            await Start();
+            await Shows<HomePage>();
+            await AppHost.Tap("Results");
+            await Shows<ResultsPage>();
+        }
+
+        [Fact]
+        public async Task ResultsShowPodiumListOwnRowAndAirtime()
+        {
+            var (server, winner, loser) = await PlayedEvent();
+            await ShowResults(server, winner);
+            await Until(() => Visible("You") && Visible("R1,000") && Visible("05.23 seconds") && Visible(winner.Name));
+            await AppHost.Tap("Airtime");
+            await Until(() => Visible("Hooray") && Visible("R10") && !Visible("Eish"));
+
+            await ShowResults(server, loser);
+            await Until(() => Visible("R1,000") && !Visible("You"));
+            await AppHost.Tap("Airtime");
+            await Until(() => Visible("Eish") && !Visible("Hooray"));
+        }
+
+        [Fact]
+        public async Task ResultsWithNoneOfflineAndRefresh()
+        {
+            var server = Server("--register-in", "0", "--start-in", "503");
+            var player = await Register(server);
+            await ShowResults(server, player);
+            await Until(() => Visible("No results to show"));
+
+            await AppHost.Tap("Home");
+            await Shows<HomePage>();
+            Connectivity.Offline = true;
+            await AppHost.Tap("Results");
+            await Alert("No Internet connection detected");
+            Connectivity.Offline = false;
+
+            await Call(server, HttpMethod.Post, "/api/events/next/register", player);
+            await Call(server, HttpMethod.Post, "/api/events/next/start");
+            var id = (string)(await Call(server, HttpMethod.Get, "/api/results", player))["eventId"];
+            await Call(server, HttpMethod.Post, "/api/answers/game", player, new JObject { ["answer"] = "coca-cola", ["answerDuration"] = 4000, ["eventId"] = id, ["userId"] = player.UserId });
+            await AppHost.Run(() => AppHost.Elements().OfType<SfPullToRefresh>().First().Pull());
+            await Until(() => Visible("You") && !Visible("No results to show"));
+        }
+
+        [Fact]
+        public async Task NotificationAndShareIcons()
+        {
+            var (server, winner, _) = await PlayedEvent();
+            await ShowResults(server, winner);
+            await AppHost.Tap("NotificationIcon");
+            await Shows<NotificationsPage>();
+            await Until(() => (((ContentPage)AppHost.CurrentPage).Content as ListView).ItemsSource?.Cast<object>().Count() >= 2);
+            await AppHost.Run(() => AppHost.CurrentPage.Navigation.PopAsync());
+            await Shows<ResultsPage>();
+
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                await AppHost.Tap("ShareIcon");
+                await Until(() => output.ToString().Contains("[Share] I won on #Expand"));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+        }
+
+        static Picker Picker(string title) => AppHost.Elements().OfType<Picker>().Single(p => p.Title == title);
+
+        [Fact]
+        public async Task ProfileLoadsEditsSavesAndRefreshes()
+        {
+            var server = Default;
+            NewInstall(server);
+            var player = await SignedIn(server);
+            var profile = (JObject)await Call(server, HttpMethod.Get, "/api/profile/" + player.UserId, player);
+            profile["age"] = 2;
+            profile["gender"] = 99;
+            await Call(server, HttpMethod.Put, "/api/profile", player, profile);
+            await Start();
+            await Shows<HomePage>();
+            await AppHost.Tap("Profile");
+            await Shows<ProfilePage>();
+            await Until(() => Picker("Age").SelectedItem?.ToString() == "25-34" && Picker("Gender").SelectedItem == null);
+
+            await AppHost.Type("Suburb", "Soweto");
+            await AppHost.Run(() => Picker("Province").SelectedIndex = 1);
+            await AppHost.Tap("Save");
+            await Until(() => !((ProfilePage)AppHost.CurrentPage).IsBusy);
+            var saved = await Call(server, HttpMethod.Get, "/api/profile/" + player.UserId, player);
+            Assert.Equal("Soweto", (string)saved["suburb"]);
+            Assert.Equal(Settings.Config.Lookups.Province[1].Key, (int)saved["province"]);
+
+            profile["suburb"] = "Khayelitsha";
+            await Call(server, HttpMethod.Put, "/api/profile", player, profile);
+            await AppHost.Run(() => AppHost.Elements().OfType<SfPullToRefresh>().First().Pull());
+            await Until(() => Visible("Khayelitsha"));
+
+            await Settings.AccessTokenSet("expired");
+            await AppHost.Tap("Save");
+            await Alert("401");
+        }
+    }
+}
