@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using Expand.Helpers;
 using Expand.Views;
 using Host;
+using LibVLCSharp.Forms.Shared;
+using LibVLCSharp.Shared;
 using Newtonsoft.Json.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -105,6 +107,7 @@ namespace Expand.Tests
             await Shows<GamePage>();
             Assert.Equal("Which drink was in the ad?", Settings.Question);
             await Until(() => File.Exists(Path.Combine(FileSystem.AppDataDirectory, "expand_dec.mp4")));
+            await Until(() => AppHost.CurrentPage.FindByName<VideoView>("videoView").MediaPlayer?.State is VLCState.Playing or VLCState.Ended);
 
             await AppHost.Type("Answer here.", "coca-cola");
             await AppHost.Tap("GO");
