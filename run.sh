@@ -5,7 +5,7 @@ cd "$(dirname "$0")"
 url="${SERVER_URL:-http://127.0.0.1:5080}"
 dotnet build stubs/Server/Server.csproj -v q -nologo
 dotnet build stubs/Host/Host.csproj -v q -nologo
-dotnet stubs/Server/bin/Debug/net10.0/Server.dll --urls "$url" "$@" &
+dotnet stubs/Server/bin/Debug/net10.0/Server.dll --urls "$url" --Logging:LogLevel:Default=Warning "$@" &
 server=$!
 trap 'kill $server' EXIT
 sleep 2
