@@ -19,6 +19,7 @@ namespace Expand.Tests
             await SignedIn(Default);
             await Start();
             await Shows<Views.HomePage>();
+            await Until(() => Visible("Meet the artist"));
         }
 
         [Fact]

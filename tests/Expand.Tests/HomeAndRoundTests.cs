@@ -26,6 +26,7 @@ namespace Expand.Tests
             var player = await SignedIn(server);
             await Start();
             await Shows<HomePage>();
+            await Until(() => Visible("Meet the artist"));
             return player;
         }
 
