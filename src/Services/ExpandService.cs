@@ -19,9 +19,12 @@ namespace Expand.Services
 
         public async Task<UserProfile> GetProfile(string userId)
         {
-            // The profile is cached as JSON in Settings.Profile until a refresh clears it.
-            if (string.IsNullOrEmpty(Settings.Profile))
-                Settings.Profile = await SendText(HttpMethod.Get, "profile/" + userId);
+            // The profile is cached as JSON in Settings.Profile until a refresh clears it; another
+            // user's cached profile is not used.
+            var cached = string.IsNullOrEmpty(Settings.Profile) ? null : JsonConvert.DeserializeObject<UserProfile>(Settings.Profile);
+            if (cached?.UserId == userId)
+                return cached;
+            Settings.Profile = await SendText(HttpMethod.Get, "profile/" + userId);
             return JsonConvert.DeserializeObject<UserProfile>(Settings.Profile);
         }
 
