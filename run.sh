@@ -3,10 +3,11 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 url="${SERVER_URL:-http://127.0.0.1:5080}"
-dotnet build stubs/Server/Server.csproj -v q -nologo
-dotnet build stubs/Host/Host.csproj -v q -nologo
+dotnet build stubs/Server/Server.csproj -v q -nologo -clp:ErrorsOnly
+dotnet build stubs/Host/Host.csproj -v q -nologo -clp:ErrorsOnly
 dotnet stubs/Server/bin/Debug/net10.0/Server.dll --urls "$url" --Logging:LogLevel:Default=Warning "$@" &
 server=$!
 trap 'kill $server' EXIT
 sleep 2
-dotnet stubs/Host/bin/Debug/net10.0/Host.dll --server "$url"
+# libvlc reports on stderr that it has no display or sound here, many times a second while a clip plays.
+dotnet stubs/Host/bin/Debug/net10.0/Host.dll --server "$url" 2>> "${TMPDIR:-/tmp}/expand-host.log"

@@ -33,7 +33,8 @@ namespace Expand.ViewModels
             Score3 = scores.ElementAtOrDefault(2);
             Scores = scores;
             You = results?.You;
-            Airtime = results?.Airtime;
+            // No ad answer wins no airtime.
+            Airtime = results?.Airtime ?? new AirtimeResult();
             HasResults = scores.Count > 0;
         }
     }

@@ -67,6 +67,8 @@ namespace Host
                     text += $"  button {button.Text}{(button.IsEnabled ? "" : " (disabled)")}\n";
                 else if (e is Label label && AppHost.Tappable(e) != null)
                     text += $"  tap    {AppHost.TextOf(label)}\n";
+                else if (e is Label shown && !string.IsNullOrWhiteSpace(shown.Text))
+                    text += $"  text   {shown.Text}\n";
                 else if (e is ListView list)
                     text += string.Concat(list.ItemsSource?.Cast<object>().Select(i => $"  item   {AppHost.ItemName(i)}\n") ?? new string[0]);
                 else if (e is Picker picker)
