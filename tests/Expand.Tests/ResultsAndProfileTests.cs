@@ -86,6 +86,8 @@ namespace Expand.Tests
             await Call(server, HttpMethod.Post, "/api/answers/game", player, new JObject { ["answer"] = "coca-cola", ["answerDuration"] = 4000, ["eventId"] = id, ["userId"] = player.UserId });
             await AppHost.Run(() => AppHost.Elements().OfType<SfPullToRefresh>().First().Pull());
             await Until(() => Visible("You") && !Visible("No results to show"));
+            await AppHost.Tap("Airtime");
+            await Until(() => Visible("Eish") && !Visible("Hooray"));
         }
 
         [Fact]
