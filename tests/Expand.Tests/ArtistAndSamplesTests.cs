@@ -44,20 +44,8 @@ namespace Expand.Tests
             Assert.Contains(first.Testimonial, texts);
             Assert.Single(view.Descendants().OfType<Rating>());
 
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                await AppHost.Tap("Contact us");
-                await Until(() => output.ToString().Contains("[Browser] mailto:hello@example.com"));
-                await AppHost.Tap("\uE9A0");
-                await Until(() => output.ToString().Contains("[Browser] https://social.example/artist"));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            await TapPrints("Contact us", "[Browser] mailto:hello@example.com");
+            await TapPrints("\uE9A0", "[Browser] https://social.example/artist");
         }
 
         [Fact]

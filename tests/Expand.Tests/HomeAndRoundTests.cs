@@ -64,19 +64,7 @@ namespace Expand.Tests
         {
             var server = Server("--register-in", "0", "--start-in", "504");
             await Home(server);
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                await Until(() => Visible("Game guide"));
-                await AppHost.Tap("Game guide");
-                await Until(() => output.ToString().Contains("[Browser] https://example.com/how-to-play"));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            await TapPrints("Game guide", "[Browser] https://example.com/how-to-play");
 
             await AppHost.Tap("Meet the artist");
             await Shows<RichAboutPage>();

@@ -101,18 +101,7 @@ namespace Expand.Tests
             await AppHost.Run(() => AppHost.CurrentPage.Navigation.PopAsync());
             await Shows<ResultsPage>();
 
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                await AppHost.Tap("ShareIcon");
-                await Until(() => output.ToString().Contains("[Share] I won on #Expand"));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
+            await TapPrints("ShareIcon", "[Share] I won on #Expand");
         }
 
         static Picker Picker(string title) => AppHost.Elements().OfType<Picker>().Single(p => p.Title == title);

@@ -91,6 +91,23 @@ namespace Expand.Tests
             return text.Length == 0 ? null : JToken.Parse(text);
         }
 
+        // Taps what the key names and waits until the stand-ins print the expected line.
+        public static async Task TapPrints(string key, string expected)
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                await AppHost.Tap(key);
+                await Until(() => output.ToString().Contains(expected));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+        }
+
         public static Task Until(Func<bool> condition, int timeoutMs = 15000) => AppHost.WaitUntil(condition, timeoutMs);
 
         public static Task Shows<T>(int timeoutMs = 15000) where T : Page => Until(() => AppHost.CurrentPage is T, timeoutMs);
