@@ -60,11 +60,12 @@ namespace Expand.Tests
         }
 
         [Fact]
-        public async Task SquaresOpenLinkArtistAndResultsAndAreTracked()
+        public async Task SquaresAndShareIconOpenTheirTargetsAndTapsAreTracked()
         {
             var server = Server("--register-in", "0", "--start-in", "504");
             await Home(server);
             await TapPrints("Game guide", "[Browser] https://example.com/how-to-play");
+            await TapPrints("ShareIcon", "[Share] I won on #Expand");
 
             await AppHost.Tap("Meet the artist");
             await Shows<RichAboutPage>();
