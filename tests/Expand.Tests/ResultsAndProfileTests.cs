@@ -41,9 +41,7 @@ namespace Expand.Tests
         static async Task ShowResults(string server, Player player)
         {
             NewInstall(server);
-            await Settings.AccessTokenSet(player.Token);
-            Settings.AccessTokenExpiration = DateTime.UtcNow.AddHours(24);
-            Settings.UserId = player.UserId;
+            await SignIn(player);
             await Start();
             await Shows<HomePage>();
             await AppHost.Tap("Results");

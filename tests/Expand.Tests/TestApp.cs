@@ -55,8 +55,9 @@ namespace Expand.Tests
 
         public static Task<Application> Start() => AppHost.Start(() => new App());
 
-        public static async Task<Player> Register(string server, string password = "secret1")
+        public static async Task<Player> Register(string server)
         {
+            const string password = "secret1";
             var player = new Player { Phone = "08" + DateTime.UtcNow.Ticks % 10000000 + phones++, Password = password };
             var body = new JObject { ["firstName"] = "Test", ["lastName"] = "Player" + phones, ["password"] = password, ["phoneNumber"] = player.Phone };
             player.Name = "Test Player" + phones;
@@ -71,11 +72,12 @@ namespace Expand.Tests
         }
 
         // A registered player whose sign-in is stored as the login page stores it.
-        public static async Task<Player> SignedIn(string server, int hours = 24)
+        public static async Task<Player> SignedIn(string server) => await SignIn(await Register(server));
+
+        public static async Task<Player> SignIn(Player player)
         {
-            var player = await Register(server);
             await Settings.AccessTokenSet(player.Token);
-            Settings.AccessTokenExpiration = DateTime.UtcNow.AddHours(hours);
+            Settings.AccessTokenExpiration = DateTime.UtcNow.AddHours(24);
             Settings.UserId = player.UserId;
             return player;
         }
@@ -116,6 +118,5 @@ namespace Expand.Tests
 
         public static bool Visible(string text) => AppHost.Find(text).Any();
 
-        public static string Text(string key) => AppHost.TextOf(AppHost.Find(key).First());
     }
 }
