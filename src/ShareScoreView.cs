@@ -5,6 +5,7 @@ namespace Expand
 {
     public class ShareScoreView : ContentView
     {
+        // Set by the platform's renderer, which draws the card to a bitmap.
         public EventHandler OnDrawBitmap;
 
         public ShareScoreView()
@@ -14,11 +15,6 @@ namespace Expand
             var subtitle = new Label { Text = "Tell your friends how fast you spotted the brand.", HorizontalTextAlignment = TextAlignment.Center };
             subtitle.SetDynamicResource(Label.TextColorProperty, "BaseTextColor");
             Content = new StackLayout { Padding = new Thickness(20), Spacing = 10, VerticalOptions = LayoutOptions.Center, Children = { title, subtitle } };
-
-            // Nothing is rendered off screen here: drawing the card records when it was drawn.
-            OnDrawBitmap = (sender, e) => LastDrawn = DateTime.UtcNow;
         }
-
-        public DateTime? LastDrawn { get; private set; }
     }
 }

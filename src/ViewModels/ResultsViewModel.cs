@@ -35,7 +35,8 @@ namespace Expand.ViewModels
             You = results?.You;
             // No ad answer wins no airtime.
             Airtime = results?.Airtime ?? new AirtimeResult();
-            HasResults = scores.Count > 0;
+            // The player's round shows when anyone scored or the player answered the ad.
+            HasResults = scores.Count > 0 || results?.Airtime != null;
         }
     }
 }

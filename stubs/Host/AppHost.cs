@@ -63,18 +63,12 @@ namespace Host
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
             DependencyService.Register<Expand.Services.ICrossAutofillManager, Autofill>();
             MessagingCenter.Subscribe<Page, AlertArguments>(Main, Page.AlertSignalName,
-                (p, a) => Answer("alert", a.Title + ": " + a.Message, () => a.SetResult(true)));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Main, Page.ActionSheetSignalName,
-                (p, a) => Answer("sheet", a.Title + ": " + string.Join(" | ", a.Buttons), () => a.SetResult(a.Buttons.FirstOrDefault() ?? a.Cancel)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(Main, Page.PromptSignalName,
-                (p, a) => Answer("prompt", a.Title + ": " + a.Message, () => a.SetResult(a.InitialValue ?? "")));
-        }
-
-        static void Answer(string kind, string text, Action answer)
-        {
-            Alerts.Enqueue(text);
-            Log($"[{kind}] {text}");
-            Main.Post(answer);
+                (p, a) =>
+                {
+                    Alerts.Enqueue(a.Title + ": " + a.Message);
+                    Log($"[alert] {a.Title}: {a.Message}");
+                    Main.Post(() => a.SetResult(true));
+                });
         }
 
         public static Task<Application> Start(Func<Application> createApp) => Main.Invoke(() =>
@@ -132,6 +126,9 @@ namespace Host
                 Hook(page);
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
+                // The renderer draws a shown share card to a bitmap when the app asks.
+                foreach (var card in Walk(page, page).OfType<Expand.ShareScoreView>())
+                    card.OnDrawBitmap ??= (s, e) => Log("[draw] ShareScoreView");
             }
             if (now.LastOrDefault() is Page shown && shown != leaf)
                 Log($"[page] {shown.GetType().Name} \"{shown.Title}\"");
@@ -178,7 +175,7 @@ namespace Host
                 yield break;
             yield return element;
             var children = element.LogicalChildren.ToList();
-            if (element is Page page && NavigationPage.GetTitleView(page) is View title)
+            if (element is Page page && page.Parent is NavigationPage && NavigationPage.GetTitleView(page) is View title)
                 children.Add(title);
             foreach (var e in children.SelectMany(c => Walk(c, root)))
                 yield return e;
@@ -193,7 +190,32 @@ namespace Host
         };
 
         public static string PlaceholderOf(Element e) => (e as Entry)?.Placeholder ?? (e as Editor)?.Placeholder;
-        public static string ItemName(object item) => item?.GetType().GetProperty("Name")?.GetValue(item)?.ToString() ?? item?.ToString();
+
+        // What a list or carousel shows: for each item, the texts of its template's content bound to the item.
+        public static IEnumerable<(object Item, List<string> Texts)> Items(Element e)
+        {
+            var (source, template) = e switch
+            {
+                ListView l => (l.ItemsSource, l.ItemTemplate),
+                ItemsView v => (v.ItemsSource, v.ItemTemplate),
+                _ => (null, null),
+            };
+            foreach (var item in source?.Cast<object>() ?? new object[0])
+            {
+                var content = (template is DataTemplateSelector selector ? selector.SelectTemplate(item, e) : template)?.CreateContent();
+                if (content is BindableObject bindable)
+                    bindable.BindingContext = item;
+                var texts = content switch
+                {
+                    TextCell cell => new[] { cell.Text, cell.Detail },
+                    ViewCell cell => Walk(cell.View, null).OfType<Label>().Select(TextOf),
+                    View view => Walk(view, null).OfType<Label>().Select(TextOf),
+                    _ => new[] { item?.ToString() },
+                };
+                yield return (item, texts.Where(t => !string.IsNullOrWhiteSpace(t)).ToList());
+            }
+        }
+
         static bool Same(string a, string b) => string.Equals(a?.Trim(), b?.Trim(), StringComparison.OrdinalIgnoreCase);
 
         public static List<Element> Find(string key) => Elements()
@@ -237,7 +259,7 @@ namespace Host
         {
             foreach (var e in Elements())
             {
-                if (e is ListView list && list.ItemsSource?.Cast<object>().FirstOrDefault(i => Same(ItemName(i), key)) is object item)
+                if (e is ListView list && Items(list).FirstOrDefault(i => i.Texts.Any(t => Same(t, key))).Item is object item)
                     list.SelectedItem = item;
                 else if (e is Picker picker && picker.Items.FirstOrDefault(i => Same(i, key)) is string choice)
                     picker.SelectedIndex = picker.Items.IndexOf(choice);
@@ -247,6 +269,11 @@ namespace Host
             }
             return false;
         }
+
+        // The pull gesture on the shown pull-to-refresh, and the phone bringing the app back.
+        public static Task Pull() => Run(() => (Elements().OfType<Syncfusion.SfPullToRefresh.XForms.SfPullToRefresh>().FirstOrDefault()
+            ?? throw new InvalidOperationException($"nothing to pull on {CurrentPage?.GetType().Name}")).Pull());
+        public static Task Resume() => Run(() => App.SendResume());
 
         public static Task<bool> Back() => Run(() => Chain().FirstOrDefault()?.SendBackButtonPressed() == true);
 

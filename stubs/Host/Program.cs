@@ -9,6 +9,8 @@ namespace Host
 {
     public static class Program
     {
+        const string Help = "commands: show | type <placeholder> <text> | tap <text> | back | pull | resume | open [sample] | quit";
+
         public static async Task Main(string[] args)
         {
             var server = "http://127.0.0.1:5080";
@@ -19,7 +21,7 @@ namespace Host
             Environment.SetEnvironmentVariable("ESSENTIALS_APPDATA_DIR", AppHost.DataDir);
             Xamarin.Essentials.Preferences.Set("ConfigUrl", server + "/api/config.json");
             await AppHost.Start(() => new Expand.App());
-            Console.WriteLine("commands: show | type <placeholder> <text> | tap <text> | back | quit");
+            Console.WriteLine(Help);
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             {
@@ -41,10 +43,22 @@ namespace Host
                             if (!await AppHost.Back())
                                 Console.WriteLine("[back] nothing to go back to");
                             break;
+                        case "pull":
+                            await AppHost.Pull();
+                            break;
+                        case "resume":
+                            await AppHost.Resume();
+                            break;
+                        case "open" when words.Count > 1:
+                            await AppHost.Run(() => Expand.SamplesCatalog.Open(words[1]));
+                            break;
+                        case "open":
+                            Console.WriteLine("samples: " + string.Join(" | ", Expand.SamplesCatalog.Samples.Select(s => s.Name)));
+                            break;
                         case null:
                             break;
                         default:
-                            Console.WriteLine("commands: show | type <placeholder> <text> | tap <text> | back | quit");
+                            Console.WriteLine(Help);
                             break;
                     }
                 }
@@ -69,8 +83,10 @@ namespace Host
                     text += $"  tap    {AppHost.TextOf(label)}\n";
                 else if (e is Label shown && !string.IsNullOrWhiteSpace(shown.Text))
                     text += $"  text   {shown.Text}\n";
-                else if (e is ListView list)
-                    text += string.Concat(list.ItemsSource?.Cast<object>().Select(i => $"  item   {AppHost.ItemName(i)}\n") ?? new string[0]);
+                else if (e is ListView || e is ItemsView)
+                    text += string.Concat(AppHost.Items(e).Select(i => $"  item   {string.Join(" | ", i.Texts)}\n"));
+                else if (e is ProgressBar bar)
+                    text += $"  progress {bar.Progress:P0}\n";
                 else if (e is Picker picker)
                     text += string.Concat(picker.Items.Select((c, i) => $"  choice {c}{(picker.SelectedIndex == i ? " (selected)" : "")}\n"));
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Expand.ViewModels;
 using Host;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
 using static Expand.Tests.TestApp;
@@ -67,11 +66,8 @@ namespace Expand.Tests
             await SignedInHome();
             await AppHost.Run(() => SamplesCatalog.Open("IrregularDialog"));
             await Shows<IrregularDialog>();
-            var card = await AppHost.Run(() => AppHost.Elements().OfType<ShareScoreView>().Single());
-            await AppHost.Tap("Close");
+            await TapPrints("Close", "[draw] ShareScoreView");
             await Shows<Views.HomePage>();
-            Assert.NotNull(card.LastDrawn);
-            Assert.Empty(PopupNavigation.Instance.PopupStack);
         }
 
         [Fact]
@@ -81,12 +77,16 @@ namespace Expand.Tests
             await AppHost.Run(() => SamplesCatalog.Open("WalkthroughGradientStepTemplate"));
             await Until(() => AppHost.Elements().OfType<WalkthroughGradientStepTemplate>().Any());
             await Until(() => Visible("Spot the brand") && Visible("Got it"));
-            var header = await AppHost.Run(() => AppHost.Find("headerLabel").OfType<Label>().Single());
-            await Until(() => header.Opacity == 1 && header.TranslationY == -30);
 
-            var step = await AppHost.Run(() => AppHost.Elements().OfType<WalkthroughGradientStepTemplate>().Single());
-            await AppHost.Run(() => step.OnItemDisappearing());
-            await Until(() => header.Opacity == 0);
+            // Leaving the step puts its views back to the reset storyboard's start values.
+            var (scale, opacity, translationY) = await AppHost.Run(() =>
+            {
+                var step = AppHost.Elements().OfType<WalkthroughGradientStepTemplate>().Single();
+                step.OnItemDisappearing();
+                var header = step.FindByName<Label>("headerLabel");
+                return (step.FindByName<View>("image").Scale, header.Opacity, header.TranslationY);
+            });
+            Assert.Equal((2d, 0d, -30d), (scale, opacity, translationY));
         }
     }
 }

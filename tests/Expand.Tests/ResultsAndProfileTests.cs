@@ -7,7 +7,6 @@ using Expand.Helpers;
 using Expand.Views;
 using Host;
 using Newtonsoft.Json.Linq;
-using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
@@ -30,12 +29,17 @@ namespace Expand.Tests
             var id = (string)(await Call(server, HttpMethod.Post, "/api/events/next/register", winner))["data"]["id"];
             await Call(server, HttpMethod.Post, "/api/events/next/register", loser);
             await Call(server, HttpMethod.Post, "/api/events/next/start");
-            foreach (var (player, brand, option) in new[] { (winner, "Coca-Cola", "2"), (loser, "Pepsi", "3") })
-            {
-                await Call(server, HttpMethod.Post, "/api/answers/game", player, new JObject { ["answer"] = brand, ["answerDuration"] = 5230, ["eventId"] = id, ["userId"] = player.UserId });
-                await Call(server, HttpMethod.Post, "/api/answers/ad", player, new JObject { ["answer"] = option, ["answerDuration"] = 1500, ["eventId"] = id, ["userId"] = player.UserId });
-            }
+            await Answer(server, winner, id, "Coca-Cola", "2");
+            await Answer(server, loser, id, "Pepsi", null);
             return (server, winner, loser);
+        }
+
+        // A game answer, and an ad answer unless the option is null.
+        static async Task Answer(string server, Player player, string id, string brand, string option)
+        {
+            await Call(server, HttpMethod.Post, "/api/answers/game", player, new JObject { ["answer"] = brand, ["answerDuration"] = 5230, ["eventId"] = id, ["userId"] = player.UserId });
+            if (option != null)
+                await Call(server, HttpMethod.Post, "/api/answers/ad", player, new JObject { ["answer"] = option, ["answerDuration"] = 1500, ["eventId"] = id, ["userId"] = player.UserId });
         }
 
         static async Task ShowResults(string server, Player player)
@@ -80,12 +84,12 @@ namespace Expand.Tests
 
             await Call(server, HttpMethod.Post, "/api/events/next/register", player);
             await Call(server, HttpMethod.Post, "/api/events/next/start");
+            // A wrong brand with no score of anyone's, but the ad's question answered right, wins airtime.
             var id = (string)(await Call(server, HttpMethod.Get, "/api/results", player))["eventId"];
-            await Call(server, HttpMethod.Post, "/api/answers/game", player, new JObject { ["answer"] = "coca-cola", ["answerDuration"] = 4000, ["eventId"] = id, ["userId"] = player.UserId });
-            await AppHost.Run(() => AppHost.Elements().OfType<SfPullToRefresh>().First().Pull());
-            await Until(() => Visible("You") && !Visible("No results to show"));
+            await Answer(server, player, id, "Pepsi", "2");
+            await AppHost.Pull();
             await AppHost.Tap("Airtime");
-            await Until(() => Visible("Eish") && !Visible("Hooray"));
+            await Until(() => Visible("Hooray") && !Visible("No results to show"));
         }
 
         [Fact]
@@ -95,7 +99,7 @@ namespace Expand.Tests
             await ShowResults(server, winner);
             await AppHost.Tap("NotificationIcon");
             await Shows<NotificationsPage>();
-            await Until(() => (((ContentPage)AppHost.CurrentPage).Content as ListView).ItemsSource?.Cast<object>().Count() >= 2);
+            await Until(() => AppHost.Elements().SelectMany(AppHost.Items).Any(i => i.Texts.Contains("You placed 1 and won R1000.")));
             await AppHost.Run(() => AppHost.CurrentPage.Navigation.PopAsync());
             await Shows<ResultsPage>();
 
@@ -130,7 +134,7 @@ namespace Expand.Tests
 
             profile["suburb"] = "Khayelitsha";
             await Call(server, HttpMethod.Put, "/api/profile", player, profile);
-            await AppHost.Run(() => AppHost.Elements().OfType<SfPullToRefresh>().First().Pull());
+            await AppHost.Pull();
             await Until(() => Visible("Khayelitsha"));
 
             await Settings.AccessTokenSet("expired");

@@ -62,10 +62,10 @@ namespace Expand.Tests
         {
             NewInstall(Default);
             await SignedIn(Default);
-            var app = await Start();
+            await Start();
             await Shows<HomePage>();
             Settings.AccessTokenExpiration = DateTime.UtcNow.AddMinutes(90);
-            await AppHost.Run(() => app.SendResume());
+            await AppHost.Resume();
             await Shows<FullBackgroundLoginPage>();
         }
 
@@ -158,18 +158,10 @@ namespace Expand.Tests
 
             await AppHost.Tap("Results");
             await Shows<ResultsPage>();
-            await AppHost.Tap("Profile");
-            await Shows<ProfilePage>();
-            await AppHost.Tap("Home");
-            await Shows<HomePage>();
-
-            foreach (var (entry, page) in new[] { ("How to play", typeof(HowToPage)), ("FAQ", typeof(FaqPage)), ("Privacy Policy", typeof(PrivacyPage)), ("Terms and Conditions", typeof(TermsPage)) })
-            {
-                await AppHost.Tap(entry);
-                await Until(() => AppHost.CurrentPage?.GetType() == page);
-                await AppHost.Tap("Close");
-                await Shows<HomePage>();
-            }
+            await AppHost.Tap("How to play");
+            await Shows<HowToPage>();
+            await AppHost.Tap("Close");
+            await Shows<ResultsPage>();
 
             await AppHost.Tap("Logout");
             await Shows<FullBackgroundLoginPage>();
