@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.AppCenter (+ Analytics, Crashes): records and prints what is tracked; sends nothing.
+// Stand-in for Microsoft.AppCenter (+ Analytics, Crashes): prints what is tracked; sends nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,8 +7,6 @@ namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        public static readonly List<string> Tracked = new List<string>();
-
         public static void Start(string appSecret, params Type[] services)
         {
             Record("start " + string.Join(" ", services.Select(s => s.Name)));
@@ -16,10 +14,6 @@ namespace Microsoft.AppCenter
 
         internal static void Record(string line)
         {
-            lock (Tracked)
-            {
-                Tracked.Add(line);
-            }
             Console.Out.WriteLine("[AppCenter] " + line);
         }
 

@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 
 namespace PubnubApi
 {
-    public enum PNReconnectionPolicy { NONE, LINEAR, EXPONENTIAL }
+    public enum PNReconnectionPolicy { EXPONENTIAL }
 
     public enum PNStatusCategory
     {
@@ -27,12 +27,10 @@ namespace PubnubApi
     public class PNMessageResult<T>
     {
         public T Message { get; set; }
-        public string Channel { get; set; }
     }
 
     public class PNPresenceEventResult
     {
-        public string Channel { get; set; }
     }
 
     public class PNStatus
@@ -93,7 +91,6 @@ namespace PubnubApi
     public class Pubnub
     {
         static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
-        readonly PNConfiguration config;
         readonly List<SubscribeCallback> listeners = new List<SubscribeCallback>();
         readonly HashSet<string> channels = new HashSet<string>();
         readonly object gate = new object();
@@ -101,7 +98,6 @@ namespace PubnubApi
 
         public Pubnub(PNConfiguration config)
         {
-            this.config = config;
         }
 
         public NewtonsoftJsonDotNet JsonPluggableLibrary { get; } = new NewtonsoftJsonDotNet();
@@ -163,7 +159,7 @@ namespace PubnubApi
                         failures = 0;
                         since = (long)body["next"];
                         foreach (var m in (JArray)body["messages"])
-                            Notify(ct, l => l.Message(this, new PNMessageResult<object> { Message = m, Channel = channel }));
+                            Notify(ct, l => l.Message(this, new PNMessageResult<object> { Message = m }));
                     }
                 }
                 catch (Exception) when (ct.IsCancellationRequested)
@@ -175,15 +171,9 @@ namespace PubnubApi
                     if (connected != false)
                         Notify(ct, l => l.Status(this, new PNStatus { Category = PNStatusCategory.PNNetworkIssuesCategory }));
                     connected = false;
-                    if (config.ReconnectionPolicy == PNReconnectionPolicy.NONE)
-                    {
-                        Notify(ct, l => l.Status(this, new PNStatus { Category = PNStatusCategory.PNUnexpectedDisconnectCategory }));
-                        break;
-                    }
-                    var delay = config.ReconnectionPolicy == PNReconnectionPolicy.LINEAR ? 1000 : Math.Min(500 << Math.Min(failures++, 4), 8000);
                     try
                     {
-                        await Task.Delay(delay, ct).ConfigureAwait(false);
+                        await Task.Delay(Math.Min(500 << Math.Min(failures++, 4), 8000), ct).ConfigureAwait(false);
                     }
                     catch (OperationCanceledException)
                     {

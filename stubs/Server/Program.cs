@@ -62,7 +62,7 @@ public static class ServerApp
         User U(HttpContext c) => (User)c.Items["user"];
         bool IsReg(Ev e, User u) => regs.Any(r => r.E == e && r.U == u);
         Chan Ch(string name) => chans.TryGetValue(name, out var ch) ? ch : chans[name] = new Chan();
-        int Publish(string channel, JsonNode msg)
+        void Publish(string channel, JsonNode msg)
         {
             lock (gate)
             {
@@ -70,7 +70,6 @@ public static class ServerApp
                 ch.Messages.Add(msg);
                 ch.Signal.TrySetResult();
                 ch.Signal = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
-                return ch.Messages.Count;
             }
         }
         void Start(Ev e)
@@ -273,17 +272,6 @@ public static class ServerApp
                     wake = ch.Signal.Task;
                 }
                 await Task.WhenAny(wake, deadline);
-            }
-        });
-        app.MapPost("/realtime/publish/{channel}", async (string channel, HttpRequest r) =>
-        {
-            try
-            {
-                return Results.Ok(new { next = Publish(channel, await JsonNode.ParseAsync(r.Body)) });
-            }
-            catch (JsonException)
-            {
-                return Results.BadRequest();
             }
         });
 

@@ -7,13 +7,8 @@ namespace Sharpnado.Shades
 {
     public static class Initializer
     {
-        public static bool LoggerEnabled { get; private set; }
-        public static bool DebugLogEnabled { get; private set; }
-
         public static void Initialize(bool loggerEnable, bool debugLogEnable, object filter)
         {
-            LoggerEnabled = loggerEnable;
-            DebugLogEnabled = debugLogEnable;
         }
     }
 

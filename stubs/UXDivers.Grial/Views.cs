@@ -127,14 +127,8 @@ namespace UXDivers.Grial
     {
         public static readonly BindableProperty SelectedIndexProperty =
             BindableProperty.Create(nameof(SelectedIndex), typeof(int), typeof(TabControl), 0, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((TabControl)b).Refresh());
-        public static readonly BindableProperty TabStripBackgroundColorProperty = P(nameof(TabStripBackgroundColor), typeof(Color), Color.Default);
-        public static readonly BindableProperty TabStripHeightProperty = P(nameof(TabStripHeight), typeof(double), 48d);
-        public static readonly BindableProperty TabTextColorProperty = P(nameof(TabTextColor), typeof(Color), Color.Gray);
-        public static readonly BindableProperty SelectedTabTextColorProperty = P(nameof(SelectedTabTextColor), typeof(Color), Color.Black);
-        public static readonly BindableProperty SelectedTabIndicatorColorProperty = P(nameof(SelectedTabIndicatorColor), typeof(Color), Color.Accent);
-        public static readonly BindableProperty SelectedTabIndicatorHeightProperty = P(nameof(SelectedTabIndicatorHeight), typeof(double), 2d);
-        public static readonly BindableProperty TabFontSizeProperty = P(nameof(TabFontSize), typeof(double), 14d);
-        public static readonly BindableProperty TabFontFamilyProperty = P(nameof(TabFontFamily), typeof(string), null);
+        public static readonly BindableProperty TabStripBackgroundColorProperty =
+            BindableProperty.Create(nameof(TabStripBackgroundColor), typeof(Color), typeof(TabControl), Color.Default, propertyChanged: (b, o, n) => ((TabControl)b).Refresh());
         readonly Grid strip = new Grid { ColumnSpacing = 0, RowSpacing = 0 };
         readonly Grid pages = new Grid();
 
@@ -162,51 +156,6 @@ namespace UXDivers.Grial
             set => SetValue(TabStripBackgroundColorProperty, value);
         }
 
-        public double TabStripHeight
-        {
-            get => (double)GetValue(TabStripHeightProperty);
-            set => SetValue(TabStripHeightProperty, value);
-        }
-
-        public Color TabTextColor
-        {
-            get => (Color)GetValue(TabTextColorProperty);
-            set => SetValue(TabTextColorProperty, value);
-        }
-
-        public Color SelectedTabTextColor
-        {
-            get => (Color)GetValue(SelectedTabTextColorProperty);
-            set => SetValue(SelectedTabTextColorProperty, value);
-        }
-
-        public Color SelectedTabIndicatorColor
-        {
-            get => (Color)GetValue(SelectedTabIndicatorColorProperty);
-            set => SetValue(SelectedTabIndicatorColorProperty, value);
-        }
-
-        public double SelectedTabIndicatorHeight
-        {
-            get => (double)GetValue(SelectedTabIndicatorHeightProperty);
-            set => SetValue(SelectedTabIndicatorHeightProperty, value);
-        }
-
-        public double TabFontSize
-        {
-            get => (double)GetValue(TabFontSizeProperty);
-            set => SetValue(TabFontSizeProperty, value);
-        }
-
-        public string TabFontFamily
-        {
-            get => (string)GetValue(TabFontFamilyProperty);
-            set => SetValue(TabFontFamilyProperty, value);
-        }
-
-        static BindableProperty P(string name, System.Type type, object value) =>
-            BindableProperty.Create(name, type, typeof(TabControl), value, propertyChanged: (b, o, n) => ((TabControl)b).Refresh());
-
         internal void Refresh()
         {
             foreach (var item in pages.Children.OfType<TabItem>().Except(TabItems).ToList())
@@ -214,7 +163,7 @@ namespace UXDivers.Grial
             strip.Children.Clear();
             strip.ColumnDefinitions.Clear();
             strip.BackgroundColor = TabStripBackgroundColor;
-            strip.HeightRequest = TabStripHeight;
+            strip.HeightRequest = 48;
             for (var i = 0; i < TabItems.Count; i++)
             {
                 var item = TabItems[i];
@@ -226,14 +175,13 @@ namespace UXDivers.Grial
                 header.Children.Add(new Label
                 {
                     Text = item.Text,
-                    TextColor = selected ? SelectedTabTextColor : TabTextColor,
-                    FontSize = TabFontSize,
-                    FontFamily = TabFontFamily,
+                    TextColor = selected ? Color.Black : Color.Gray,
+                    FontSize = 14,
                     HorizontalTextAlignment = TextAlignment.Center,
                     VerticalTextAlignment = TextAlignment.Center
                 });
                 if (selected)
-                    header.Children.Add(new BoxView { Color = SelectedTabIndicatorColor, HeightRequest = SelectedTabIndicatorHeight, VerticalOptions = LayoutOptions.End });
+                    header.Children.Add(new BoxView { Color = Color.Accent, HeightRequest = 2, VerticalOptions = LayoutOptions.End });
                 var index = i;
                 header.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => SelectedIndex = index) });
                 strip.ColumnDefinitions.Add(new ColumnDefinition());

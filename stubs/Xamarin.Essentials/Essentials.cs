@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Threading.Tasks;
 
@@ -14,9 +13,7 @@ namespace Xamarin.Essentials
     {
         public static bool Offline { get; set; }
 
-        public static NetworkAccess NetworkAccess => !Offline && NetworkInterface.GetAllNetworkInterfaces().Any(n =>
-            n.OperationalStatus == OperationalStatus.Up || n.NetworkInterfaceType == NetworkInterfaceType.Loopback)
-            ? NetworkAccess.Internet : NetworkAccess.None;
+        public static NetworkAccess NetworkAccess => Offline ? NetworkAccess.None : NetworkAccess.Internet;
     }
 
     public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted }
@@ -44,9 +41,7 @@ namespace Xamarin.Essentials
             this.name = name;
         }
 
-        public static DevicePlatform Android { get; } = new DevicePlatform("Android");
         public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-        public static DevicePlatform Unknown { get; } = new DevicePlatform("Unknown");
 
         public static DevicePlatform Create(string platform) => new DevicePlatform(platform);
         public bool Equals(DevicePlatform other) => name == other.name;

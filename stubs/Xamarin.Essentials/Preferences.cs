@@ -20,15 +20,13 @@ namespace Xamarin.Essentials
             }
         }
 
-        public static bool Change(string file, Func<Dictionary<string, string>, bool> change)
+        public static void Change(string file, Func<Dictionary<string, string>, bool> change)
         {
             lock (gate)
             {
                 var d = Load(file);
-                var changed = change(d);
-                if (changed)
+                if (change(d))
                     File.WriteAllText(Path.Combine(FileSystem.AppDataDirectory, file), JsonConvert.SerializeObject(d, Formatting.Indented));
-                return changed;
             }
         }
 
@@ -52,22 +50,14 @@ namespace Xamarin.Essentials
         }
 
         public static string Get(string key, string defaultValue) => Read(key, defaultValue, s => s);
-        public static bool Get(string key, bool defaultValue) => Read(key, defaultValue, bool.Parse);
         public static int Get(string key, int defaultValue) => Read(key, defaultValue, s => int.Parse(s, C));
-        public static long Get(string key, long defaultValue) => Read(key, defaultValue, s => long.Parse(s, C));
-        public static double Get(string key, double defaultValue) => Read(key, defaultValue, s => double.Parse(s, C));
         public static DateTime Get(string key, DateTime defaultValue) => Read(key, defaultValue, s => DateTime.FromBinary(long.Parse(s, C)));
 
         public static void Set(string key, string value) => Store.Change(Doc, d => value == null ? d.Remove(key) : (d[key] = value) != null);
-        public static void Set(string key, bool value) => Set(key, value.ToString(C));
         public static void Set(string key, int value) => Set(key, value.ToString(C));
-        public static void Set(string key, long value) => Set(key, value.ToString(C));
-        public static void Set(string key, double value) => Set(key, value.ToString("R", C));
         public static void Set(string key, DateTime value) => Set(key, value.ToBinary().ToString(C));
 
-        public static bool ContainsKey(string key) => Store.Get(Doc, key) != null;
         public static void Remove(string key) => Store.Change(Doc, d => d.Remove(key));
-        public static void Clear() => Store.Change(Doc, d => { d.Clear(); return true; });
     }
 
     public static class SecureStorage
@@ -83,8 +73,5 @@ namespace Xamarin.Essentials
             Store.Change(Doc, d => (d[key] = value) != null);
             return Task.CompletedTask;
         }
-
-        public static bool Remove(string key) => Store.Change(Doc, d => d.Remove(key));
-        public static void RemoveAll() => Store.Change(Doc, d => { d.Clear(); return true; });
     }
 }
