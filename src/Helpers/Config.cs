@@ -36,7 +36,5 @@ namespace Expand.Helpers
     {
         public int Key { get; set; }
         public string Value { get; set; }
-
-        public override string ToString() => Value;
     }
 }

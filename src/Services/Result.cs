@@ -6,7 +6,6 @@ namespace Expand.Services
     {
         public bool Succeeded { get; set; }
         public List<string> Messages { get; set; } = new List<string>();
-        public T Data { get; set; }
     }
 
     public class RegisterRequest

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -46,7 +46,7 @@ namespace Expand.ViewModels
 
         public ICommand TapCommand { get; }
 
-        // A bad or empty URL is ignored rather than crashing the tap.
+        // A bad or empty URL shows an error rather than crashing the tap.
         private static async Task OpenUrl(string url)
         {
             try
@@ -55,7 +55,12 @@ namespace Expand.ViewModels
             }
             catch (Exception ex)
             {
-                Debug.WriteLine(ex.Message);
+                await Application.Current.MainPage.DisplayAlert("Error", "Error opening the link in your browser.", "Ok");
+                Crashes.TrackError(ex, new Dictionary<string, string>
+                    {
+                        { "Page", "RichAboutPage" },
+                        { "Method", "OpenUrl" }
+                    });
             }
         }
     }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using Expand.Services;
+using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 
 namespace Expand.Views
@@ -32,6 +34,11 @@ namespace Expand.Views
             catch (Exception ex)
             {
                 await DisplayAlert("Error", ex.Message, "Ok");
+                Crashes.TrackError(ex, new Dictionary<string, string>
+                    {
+                        { "Page", "NotificationsPage" },
+                        { "Method", "OnAppearing" }
+                    });
             }
         }
     }

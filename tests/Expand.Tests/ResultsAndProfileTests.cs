@@ -118,7 +118,7 @@ namespace Expand.Tests
             await Shows<HomePage>();
             await AppHost.Tap("Profile");
             await Shows<ProfilePage>();
-            await Until(() => Picker("Age").SelectedItem?.ToString() == "25-34" && Picker("Gender").SelectedItem == null);
+            await Until(() => Picker("Age").Items.ElementAtOrDefault(Picker("Age").SelectedIndex) == "25-34" && Picker("Gender").SelectedItem == null);
 
             await AppHost.Type("Suburb", "Soweto");
             await AppHost.Run(() => Picker("Province").SelectedIndex = 1);

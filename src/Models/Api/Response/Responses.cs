@@ -33,7 +33,6 @@ namespace Expand.Models.Api.Response
 
     public class ResultsResponse
     {
-        public string EventId { get; set; }
         public List<ScoreItem> Scores { get; set; }
         public ScoreItem You { get; set; }
         public AirtimeResult Airtime { get; set; }
@@ -43,6 +42,5 @@ namespace Expand.Models.Api.Response
     {
         public string Title { get; set; }
         public string Message { get; set; }
-        public DateTime Date { get; set; }
     }
 }
