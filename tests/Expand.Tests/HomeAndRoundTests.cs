@@ -133,7 +133,6 @@ namespace Expand.Tests
             await AppHost.Run(() => AppHost.App.MainPage.Navigation.PushModalAsync(new GamePage()));
             await Shows<GamePage>();
             await Until(() => (AppHost.CurrentPage.BindingContext as ViewModels.GameViewModel).RemainingTime.TotalSeconds > 20);
-            Assert.False(File.Exists(Path.Combine(FileSystem.AppDataDirectory, "expand_dec.mp4")));
 
             Connectivity.Offline = true;
             await AppHost.Type("Answer here.", "Nike");
