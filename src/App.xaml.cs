@@ -158,9 +158,10 @@ namespace Expand
             if (Settings.Config == null || Settings.Config.Settings == null || string.IsNullOrEmpty(Settings.Config.Settings.Version))
                 return true;
 
-            // This is an exact string comparison, so a newer installed build also counts as a
-            // mismatch and is sent to the update page.
-            if (VersionTracking.CurrentVersion != Settings.Config.Settings.Version)
+            // Only a build older than the listed version is sent to the update page; versions that
+            // are not numbers must match exactly.
+            if (Version.TryParse(VersionTracking.CurrentVersion, out var current) && Version.TryParse(Settings.Config.Settings.Version, out var listed)
+                ? current < listed : VersionTracking.CurrentVersion != Settings.Config.Settings.Version)
                 return false;
             else
                 return true;
@@ -174,10 +175,10 @@ namespace Expand
                 string config = string.Empty;
 
                 DateTime previous = Settings.ExpandConfigUpdated;
-                Settings.ExpandConfig = null;
 
                 if (string.IsNullOrEmpty(Settings.ExpandConfig) || Settings.ExpandConfigUpdated.AddDays(1) < DateTime.UtcNow)
                 {
+                    Settings.ExpandConfig = null;
                     using (WebClient client = new WebClient())
                     {
                         config = client.DownloadString(Settings.ConfigUrl);

@@ -67,8 +67,9 @@ namespace Expand.Views
 
                 // The decrypted copy is written under the name that backingFile points to, so it
                 // has to finish before the Media is built from that path.
-                await XamEncDec.DecryptFileAsNewFile(true, FileSystem.AppDataDirectory, "", "expandad.mp4",
-                    Settings.EventHash, "expandad_dec.mp4");
+                if (!await XamEncDec.DecryptFileAsNewFile(true, FileSystem.AppDataDirectory, "", "expandad.mp4",
+                    Settings.EventHash, "expandad_dec.mp4"))
+                    throw new FileNotFoundException("The ad could not be decrypted.", backingFile);
 
                 // Once the player holds it, the Media is disposed at the end of this block.
                 using var media = new Media(_libVLC, backingFile, FromType.FromPath);
@@ -79,11 +80,6 @@ namespace Expand.Views
                 };
 
                 videoView.MediaPlayer = _mediaPlayer;
-            
-                isLoaded = true;
-
-                StartAd();
-
             }
             catch (Exception e)
             {
@@ -96,6 +92,12 @@ namespace Expand.Views
                     { "User", Settings.UserId},
                 });
             }
+
+            // The ad's countdown starts even when decrypting or creating the player failed, so
+            // the page still moves on to the question.
+            isLoaded = true;
+
+            StartAd();
         }
         private void MediaPlayerChanged(object sender, System.EventArgs e)
         {
@@ -125,11 +127,11 @@ namespace Expand.Views
 
                     // The player is stopped and disposed before the LibVLC instance that created
                     // it, and the view is cleared so nothing still points at the disposed player.
-                    _mediaPlayer.Stop();
-                    _mediaPlayer.Dispose();
+                    _mediaPlayer?.Stop();
+                    _mediaPlayer?.Dispose();
 
                     videoView.MediaPlayerChanged -= MediaPlayerChanged;
-                    _libVLC.Dispose();
+                    _libVLC?.Dispose();
 
                     VidContainer.Children.Clear();
 

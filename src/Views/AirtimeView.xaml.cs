@@ -31,8 +31,9 @@ namespace Expand.Views
                 await vm.LoadData();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await Application.Current.MainPage.DisplayAlert("Error", "Error fetching results. " + ex.Message, "Ok");
             }
             finally
             {

@@ -114,6 +114,10 @@ namespace Expand.Views
                     //used to countdown
                     _viewModel.EventDate = DateTime.Now.AddSeconds(30);
                 }
+
+                // The countdown is set above, so it still shows when the clip could not be decrypted.
+                if (!result)
+                    throw new FileNotFoundException("The clip could not be decrypted.", backingFile);
             }
             catch (Exception er)
             {
@@ -223,6 +227,8 @@ namespace Expand.Views
             catch (Exception er)
             {
                 await Application.Current.MainPage.DisplayAlert("Error", er.Message, "Ok");
+                // The answer was not saved, so the player may try again.
+                GoButton.IsEnabled = true;
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(er, new System.Collections.Generic.Dictionary<string, string>() {
                     { "Page","GamePage"},
                     { "Method","Go_Clicked"},

@@ -199,18 +199,30 @@ namespace Expand.Views
             {
                 string fileName = "share.png";
                 string file = Path.Combine(FileSystem.AppDataDirectory, fileName);
-                var s = (await FileSystem.OpenAppPackageFileAsync("share.png")).Length;
+                using var package = await FileSystem.OpenAppPackageFileAsync("share.png");
+                var s = package.Length;
                 bool exists = File.Exists(file);
+                // A share needs a file on the device, so the packaged image is copied out when the
+                // copy is missing or differs in size.
+                if (!exists || new FileInfo(file).Length != s)
+                    using (var copy = File.Create(file))
+                        await package.CopyToAsync(copy);
                 var o = new ShareFileRequest
                 {
-                    File = new ShareFile("ms-appx:///zoomad.mp4")
+                    File = new ShareFile(file)
                 };
                 o.Title = "I won on #Expand";
                 await Share.RequestAsync(o);
             }
             catch (Exception ex)
             {
-                var a = ex.Message;
+                await DisplayAlert("Error", ex.Message, "Ok");
+                Crashes.TrackError(ex, new Dictionary<string, string>
+                {
+                    { "Page", "HomePage"},
+                    { "Method", "ShareFile"},
+                    { "User", Helpers.Settings.UserId}
+                });
             }
         }
        
@@ -269,6 +281,8 @@ namespace Expand.Views
 
         private void RegisterPubNub()
         {
+            // A client left from an earlier tap is disconnected, so one start message opens one game.
+            pubnub?.Disconnect<string>();
             var pnConfiguration = new PNConfiguration();
             {
                 pnConfiguration.SubscribeKey = "YOUR_PUBNUB_SUBSCRIBE_KEY";

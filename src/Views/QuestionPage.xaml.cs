@@ -136,6 +136,8 @@ namespace Expand.Views
             catch (Exception ex)
             {
                 await Application.Current.MainPage.DisplayAlert("Error", ex.Message, "Ok");
+                // The answer was not saved, so the player may try again.
+                GoButton.IsEnabled = true;
                 Crashes.TrackError(ex, new Dictionary<string, string>
                     {
                         { "Page", "QuestionPage" },

@@ -95,13 +95,18 @@ namespace Expand.Views
 
             try
             {
-                var stream = await FileSystem.OpenAppPackageFileAsync("share.png");
+                using var stream = await FileSystem.OpenAppPackageFileAsync("share.png");
                 string fileCopy = Path.Combine(FileSystem.AppDataDirectory, "share.png");
                 var size = stream.Length;
                 var le = File.Exists(fileCopy);
+                // A share needs a file on the device, so the packaged image is copied out when the
+                // copy is missing or differs in size.
+                if (!le || new FileInfo(fileCopy).Length != size)
+                    using (var copy = File.Create(fileCopy))
+                        await stream.CopyToAsync(copy);
                 var request = new ShareFileRequest
                 {
-                    File = new ShareFile("ms-appx:///zoomad.mp4"),
+                    File = new ShareFile(fileCopy),
                     Title = "I won on #Expand",
                 };
                 await Share.RequestAsync(request);
@@ -109,7 +114,12 @@ namespace Expand.Views
             }
             catch (Exception ex)
             {
-                var meg = ex.Message;
+                await Application.Current.MainPage.DisplayAlert("Error", ex.Message, "Ok");
+                Crashes.TrackError(ex, new Dictionary<string, string>
+                    {
+                        { "Page", "ResultsPage" },
+                        { "Method", "ShareFile" }
+                    });
             }
         }
     }

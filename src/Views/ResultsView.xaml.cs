@@ -153,6 +153,7 @@ namespace Expand.Views
             catch (Exception e1)
             {
                 var failure = e1.Message;
+                await Application.Current.MainPage.DisplayAlert("Error", "Error fetching results. " + failure, "Ok");
             }
             finally
             {

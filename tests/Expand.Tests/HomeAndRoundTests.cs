@@ -65,7 +65,7 @@ namespace Expand.Tests
             var server = Server("--register-in", "0", "--start-in", "504");
             await Home(server);
             await TapPrints("Game guide", "[Browser] https://example.com/how-to-play");
-            await TapPrints("ShareIcon", "[Share] I won on #Expand");
+            await TapPrints("ShareIcon", "[Share] I won on #Expand " + Path.Combine(FileSystem.AppDataDirectory, "share.png"));
 
             await AppHost.Tap("Meet the artist");
             await Shows<RichAboutPage>();
@@ -100,22 +100,45 @@ namespace Expand.Tests
             await Until(() => AppHost.CurrentPage.FindByName<VideoView>("videoView").MediaPlayer?.State is VLCState.Playing or VLCState.Ended);
 
             await AppHost.Type("Answer here.", "coca-cola");
-            await AppHost.Tap("GO");
-            await Until(() => Visible("DONE"));
+            await AnswerAfterARefusal(player);
 
             await Shows<AdPage>(35000);
             await Until(() => File.Exists(Path.Combine(FileSystem.AppDataDirectory, "expandad_dec.mp4")));
             await Shows<QuestionPage>(10000);
             Assert.True(Visible("Which drink was in the ad?"));
             await AppHost.Tap("Cola");
-            await AppHost.Tap("GO");
-            await Until(() => Visible("DONE"));
+            await AnswerAfterARefusal(player);
 
             await Shows<ResultsPage>(15000);
             var results = await Call(server, HttpMethod.Get, "/api/results", player);
             Assert.Equal(1, (int)results["you"]["position"]);
             Assert.True((bool)results["airtime"]["hooray"]);
             await Until(() => Visible("You") && Visible("R1,000"));
+        }
+
+        // The server refuses the first GO; the button comes back and the second GO is saved.
+        static async Task AnswerAfterARefusal(Player player)
+        {
+            AppHost.Alerts.Clear();
+            await Settings.AccessTokenSet("expired");
+            await AppHost.Tap("GO");
+            await Alert("401");
+            await Until(() => AppHost.CurrentPage.FindByName<Button>("GoButton").IsEnabled);
+            await Settings.AccessTokenSet(player.Token);
+            await AppHost.Tap("GO");
+            await Until(() => Visible("DONE"));
+        }
+
+        [Fact]
+        public async Task MissingClipAndAdShowAnErrorAndTheRoundGoesOn()
+        {
+            await Home(Default);
+            Settings.CurrentEventAdDuration = 1;
+            await AppHost.Run(() => AppHost.App.MainPage.Navigation.PushModalAsync(new GamePage()));
+            await Alert("The clip could not be decrypted.");
+            await AppHost.Run(() => AppHost.App.MainPage.Navigation.PushModalAsync(new AdPage()));
+            await Alert("The ad could not be decrypted.");
+            await Shows<QuestionPage>(10000);
         }
 
         [Fact]

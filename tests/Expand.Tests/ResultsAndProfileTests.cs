@@ -103,7 +103,7 @@ namespace Expand.Tests
             await AppHost.Run(() => AppHost.CurrentPage.Navigation.PopAsync());
             await Shows<ResultsPage>();
 
-            await TapPrints("ShareIcon", "[Share] I won on #Expand");
+            await TapPrints("ShareIcon", "[Share] I won on #Expand " + Path.Combine(FileSystem.AppDataDirectory, "share.png"));
         }
 
         static Picker Picker(string title) => AppHost.Elements().OfType<Picker>().Single(p => p.Title == title);

@@ -15,7 +15,7 @@ namespace Expand.Tests
     public class StartupAndSignInTests
     {
         [Fact]
-        public async Task NewInstallFetchesConfigAndShowsLogin()
+        public async Task NewInstallFetchesConfigAndShowsLoginThenKeepsItForADay()
         {
             NewInstall(Default);
             await Start();
@@ -23,6 +23,10 @@ namespace Expand.Tests
             Assert.Equal(Default + "/api/", Settings.RootApiUrl);
             Assert.Equal(Default + "/identity/", Settings.SecurityApiUrl);
             Assert.Equal(4, Settings.Config.Lookups.Age.Count);
+
+            Preferences.Set("ConfigUrl", "http://127.0.0.1:9/api/config.json");
+            await Start();
+            await Shows<FullBackgroundLoginPage>();
         }
 
         [Fact]
